@@ -41,7 +41,7 @@ namespace CxHDAudioAPILib
             // connection point for this interface. The fields below are then left unchanged.
             m_ConnectionPointContainer.FindConnectionPoint(ref IID_ICxHDAudioAudioINEvents, out connectionPointRet);
 
-            m_ConnectionPoint = (IConnectionPoint)connectionPointRet;
+            m_ConnectionPoint = connectionPointRet;
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -108,7 +108,7 @@ namespace CxHDAudioAPILib
 
             m_ConnectionPointContainer.FindConnectionPoint(ref IID_ICxHDAudioPeakValuesEvents, out connectionPointRet);
 
-            m_ConnectionPoint = (IConnectionPoint)connectionPointRet;
+            m_ConnectionPoint = connectionPointRet;
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -157,7 +157,7 @@ namespace CxHDAudioAPILib
 
             m_ConnectionPointContainer.FindConnectionPoint(ref IID_ICxHDAudioConfigEvents, out connectionPointRet);
 
-            m_ConnectionPoint = (IConnectionPoint)connectionPointRet;
+            m_ConnectionPoint = connectionPointRet;
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -206,7 +206,7 @@ namespace CxHDAudioAPILib
 
             m_ConnectionPointContainer.FindConnectionPoint(ref IID_ICCxHDAudioChannelVolumeEvents, out connectionPointRet);
 
-            m_ConnectionPoint = (IConnectionPoint)connectionPointRet;
+            m_ConnectionPoint = connectionPointRet;
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -255,7 +255,7 @@ namespace CxHDAudioAPILib
 
             m_ConnectionPointContainer.FindConnectionPoint(ref IID_ICxHDAudioAuxEndPointsEvents, out connectionPointRet);
 
-            m_ConnectionPoint = (IConnectionPoint)connectionPointRet;
+            m_ConnectionPoint = connectionPointRet;
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -304,7 +304,7 @@ namespace CxHDAudioAPILib
 
             m_ConnectionPointContainer.FindConnectionPoint(ref IID_ICxHDAudioMicrophoneDeviceEvents, out connectionPointRet);
 
-            m_ConnectionPoint = (IConnectionPoint)connectionPointRet;
+            m_ConnectionPoint = connectionPointRet;
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -353,7 +353,7 @@ namespace CxHDAudioAPILib
 
             m_ConnectionPointContainer.FindConnectionPoint(ref IID_ICxHDAudioAudioOutEvents, out connectionPointRet);
 
-            m_ConnectionPoint = (IConnectionPoint)connectionPointRet;
+            m_ConnectionPoint = connectionPointRet;
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -402,7 +402,7 @@ namespace CxHDAudioAPILib
 
             m_ConnectionPointContainer.FindConnectionPoint(ref IID_ICxHDAudioHeadphoneDeviceEvents, out connectionPointRet);
 
-            m_ConnectionPoint = (IConnectionPoint)connectionPointRet;
+            m_ConnectionPoint = connectionPointRet;
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -451,7 +451,7 @@ namespace CxHDAudioAPILib
 
             m_ConnectionPointContainer.FindConnectionPoint(ref IID_ICxHDAudioAGCEvents, out connectionPointRet);
 
-            m_ConnectionPoint = (IConnectionPoint)connectionPointRet;
+            m_ConnectionPoint = connectionPointRet;
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -500,7 +500,7 @@ namespace CxHDAudioAPILib
 
             m_ConnectionPointContainer.FindConnectionPoint(ref IID_ICxHDAudioDirectorEvents, out connectionPointRet);
 
-            m_ConnectionPoint = (IConnectionPoint)connectionPointRet;
+            m_ConnectionPoint = connectionPointRet;
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -596,7 +596,7 @@ namespace CxHDAudioAPILib
 
             m_ConnectionPointContainer.FindConnectionPoint(ref IID_ICxHDAudioVolumeEvents, out connectionPointRet);
 
-            m_ConnectionPoint = (IConnectionPoint)connectionPointRet;
+            m_ConnectionPoint = connectionPointRet;
             m_aEventSinkHelpers = new ArrayList();
         }
 
